@@ -1,7 +1,8 @@
 // Stand-in for a browser engine (a renderer, not rebuilt here). Mono's WebBrowser control loads it
 // with MONO_BROWSER_ENGINE=webkit from the assembly mono-webkit. It runs no JavaScript:
 // - navigating to a page file that exists "loads" it: Navigating, Navigated, DocumentCompleted
-//   fire on the UI thread after the Url setter returns; a missing page is reported and not loaded;
+//   fire on the UI thread after the Url setter returns (at once on a reload); a missing page is
+//   reported and not loaded;
 // - each script call the C# makes through Document.InvokeScript is printed on stdout;
 // - each line on stdin, "method arg1 arg2" (tab-separated where an argument has spaces), calls that
 //   public method of the control's ObjectForScripting on the UI thread, as the page's
@@ -38,13 +39,15 @@ namespace Mono.WebKit
                 Console.WriteLine("page not found: " + uri);
                 return;
             }
-            control.BeginInvoke((MethodInvoker)delegate
-            {
-                if (LoadStarted != null) LoadStarted(this, new LoadStartedEventArgs(uri, null));
-                url = uri;
-                if (LoadCommited != null) LoadCommited(this, new LoadCommitedEventArgs(uri));
-                if (LoadFinished != null) LoadFinished(this, new LoadFinishedEventArgs(uri));
-            });
+            control.BeginInvoke((MethodInvoker)delegate { Loaded(uri); });
+        }
+
+        void Loaded(string uri)
+        {
+            if (LoadStarted != null) LoadStarted(this, new LoadStartedEventArgs(uri, null));
+            url = uri;
+            if (LoadCommited != null) LoadCommited(this, new LoadCommitedEventArgs(uri));
+            if (LoadFinished != null) LoadFinished(this, new LoadFinishedEventArgs(uri));
         }
 
         // The page's side: window.external.method(args) for each line on stdin.
@@ -89,6 +92,11 @@ namespace Mono.WebKit
                 if (call.MethodName == "Go" && call.ArgCount == 1 && call.Args[0] is string)
                 {
                     browser.Go((string)call.Args[0]);
+                }
+                else if (call.MethodName == "Reload")
+                {
+                    // Mono's WebBrowser.Refresh (as after a dialog) reloads: the page is there, so at once
+                    browser.Loaded(browser.url);
                 }
                 else if (call.MethodName == "get_Url")
                 {
