@@ -218,8 +218,8 @@ namespace JsIn
                     string mediaPath = openfile.FileName;
                     if (File.Exists(mediaPath))
                     {
-                        string exAwayfromWeb = mediaPath.Substring(0, mediaPath.LastIndexOf('\\')); //url地址,这个是不需要加"\\"的
-                        mediaPath = mediaPath.Substring(mediaPath.LastIndexOf('\\') + 1);//文件名字
+                        string exAwayfromWeb = Path.GetDirectoryName(mediaPath); //url地址,这个是不需要加"\\"的
+                        mediaPath = Path.GetFileName(mediaPath);//文件名字
 
                         //判断是添加了哪种格式的文件，并添加到指定位置
                         string type = "image";
@@ -289,7 +289,7 @@ namespace JsIn
                                 {
                                     try
                                     {
-                                        File.Copy(imagePath[i], pathST + @"\" + question_id + @"\image\" + imagePath[i].Substring(imagePath[i].LastIndexOf('\\')), true);
+                                        File.Copy(imagePath[i], pathST + @"\" + question_id + @"\image\" + Path.GetFileName(imagePath[i]), true);
                                     }
                                     catch
                                     {
@@ -316,7 +316,7 @@ namespace JsIn
                                 {
                                     try
                                     {
-                                        File.Copy(videoPath[i], pathST + @"\" + question_id + @"\video\" + videoPath[i].Substring(videoPath[i].LastIndexOf('\\')), true);
+                                        File.Copy(videoPath[i], pathST + @"\" + question_id + @"\video\" + Path.GetFileName(videoPath[i]), true);
                                     }
                                     catch
                                     {
@@ -343,7 +343,7 @@ namespace JsIn
                                 {
                                     try
                                     {
-                                        File.Copy(audioPath[i], pathST + @"\" + question_id + @"\audio\" + audioPath[i].Substring(audioPath[i].LastIndexOf('\\')), true);
+                                        File.Copy(audioPath[i], pathST + @"\" + question_id + @"\audio\" + Path.GetFileName(audioPath[i]), true);
                                     }
                                     catch
                                     {
@@ -441,7 +441,7 @@ namespace JsIn
                             {
                                 if (File.Exists(imagePath[i]))
                                 {
-                                    File.Copy(imagePath[i], pathST + @"\" + question_id + @"\image\" + imagePath[i].Substring(imagePath[i].LastIndexOf('\\')), true);
+                                    File.Copy(imagePath[i], pathST + @"\" + question_id + @"\image\" + Path.GetFileName(imagePath[i]), true);
                                 }
                             }
 
@@ -464,7 +464,7 @@ namespace JsIn
                                 {
                                     try
                                     {
-                                        File.Copy(videoPath[i], pathST + @"\" + question_id + @"\video\" + videoPath[i].Substring(videoPath[i].LastIndexOf('\\')), true);
+                                        File.Copy(videoPath[i], pathST + @"\" + question_id + @"\video\" + Path.GetFileName(videoPath[i]), true);
                                     }
                                     catch
                                     {
@@ -498,7 +498,7 @@ namespace JsIn
                                 {
                                     try
                                     {
-                                        File.Copy(audioPath[i], pathST + @"\" + question_id + @"\audio\" + audioPath[i].Substring(audioPath[i].LastIndexOf('\\')), true);
+                                        File.Copy(audioPath[i], pathST + @"\" + question_id + @"\audio\" + Path.GetFileName(audioPath[i]), true);
                                     }
                                     catch
                                     {
@@ -1007,7 +1007,7 @@ namespace JsIn
             }
             try
             {
-                string root = Path.GetFullPath(baseDir).TrimEnd('\\') + "\\";
+                string root = Path.GetFullPath(baseDir + "\\");
                 string full = Path.GetFullPath(baseDir + "\\" + name);
                 return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
             }
@@ -1020,7 +1020,7 @@ namespace JsIn
         /*用c#框架中的专属函数方法，来实现高效快捷拷贝本地文件的目的 */
         private static void CopyDirectory(string srcdir, string desdir)
         {
-            string folderName = srcdir.Substring(srcdir.LastIndexOf("\\") + 1);
+            string folderName = Path.GetFileName(srcdir);
 
             string desfolderdir = desdir + "\\" + folderName;
 
@@ -1035,7 +1035,7 @@ namespace JsIn
                 if (Directory.Exists(file))// 先当作目录处理如果存在这个目录就递归Copy该目录下面的文件
                 {
 
-                    string currentdir = desfolderdir + "\\" + file.Substring(file.LastIndexOf("\\") + 1);
+                    string currentdir = desfolderdir + "\\" + Path.GetFileName(file);
                     if (!Directory.Exists(currentdir))
                     {
                         Directory.CreateDirectory(currentdir);
@@ -1046,7 +1046,7 @@ namespace JsIn
 
                 else // 否则直接copy文件
                 {
-                    string srcfileName = file.Substring(file.LastIndexOf("\\") + 1);
+                    string srcfileName = Path.GetFileName(file);
 
 
                     srcfileName = desfolderdir + "\\" + srcfileName;
