@@ -39,7 +39,7 @@ namespace Zip
                     if (entry.Name != String.Empty)
                     {
                         String s = outPath;
-                        String[] vs = (outPath + entry.Name).Split(new string[] { "\\" }, StringSplitOptions.RemoveEmptyEntries);
+                        String[] vs = (outPath + entry.Name.Replace('/', '\\')).Split(new string[] { "\\" }, StringSplitOptions.RemoveEmptyEntries);
                         if (vs.Length > 2)
                         {
                             String ss = vs[0];
