@@ -268,6 +268,7 @@ namespace JsIn
                 }
 
                 bool IsSuccess = false;  //判断试题是否添加成功
+                bool IsCopied = true;  //判断媒体文件是否复制成功
 
                 if (Directory.Exists(pathST))  //先判断本地cache是否存在，不存在的话要创建,以及solution的结构
                 {
@@ -293,7 +294,7 @@ namespace JsIn
                                     }
                                     catch
                                     {
-
+                                        IsCopied = false;
                                     }
                                     finally
                                     {
@@ -320,7 +321,7 @@ namespace JsIn
                                     }
                                     catch
                                     {
-
+                                        IsCopied = false;
                                     }
                                     finally
                                     {
@@ -347,7 +348,7 @@ namespace JsIn
                                     }
                                     catch
                                     {
-
+                                        IsCopied = false;
                                     }
                                     finally
                                     {
@@ -371,7 +372,7 @@ namespace JsIn
                         stST = new StreamWriter(fsST);
                         stST.Write(question_string);
                         stST.Flush();
-                        IsSuccess = true;
+                        IsSuccess = IsCopied;
                     }
                     catch (Exception ex)
                     {
@@ -417,6 +418,7 @@ namespace JsIn
                 }
 
                 bool IsSuccess = false;  //判断试题是否添加成功
+                bool IsCopied = true;  //判断媒体文件是否复制成功
 
                 if (Directory.Exists(pathST))  //先判断本地cache是否存在，不存在的话要创建,以及solution的结构
 
@@ -427,7 +429,7 @@ namespace JsIn
                     {
                         Directory.CreateDirectory(pathST + "\\" + question_id);
                     }
-                    else if (Directory.Exists(pathST + @"\" + question_id))  //当文件夹存在时候才写入
+                    if (Directory.Exists(pathST + @"\" + question_id))  //当文件夹存在时候才写入
                     {
                         if (!Directory.Exists(pathST + @"\" + question_id + @"\image"))
                         {
@@ -468,7 +470,7 @@ namespace JsIn
                                     }
                                     catch
                                     {
-
+                                        IsCopied = false;
                                     }
                                     finally
                                     {
@@ -502,7 +504,7 @@ namespace JsIn
                                     }
                                     catch
                                     {
-
+                                        IsCopied = false;
                                     }
                                     finally
                                     {
@@ -527,7 +529,7 @@ namespace JsIn
                         stST = new StreamWriter(fsST);
                         stST.Write(question_string);
                         stST.Flush();
-                        IsSuccess = true;
+                        IsSuccess = IsCopied;
                     }
                     catch (Exception ex)
                     {
@@ -574,6 +576,7 @@ namespace JsIn
                 //所有的试题都在一个文件夹里面
 
                 bool IsSuccess = false;  //判断试题是否构造成功，用一个bool来判断是否要创建试题包，*先动态建立一个本地的存储结构再说，然后存到一个压缩文件里面
+                bool IsComplete = true;  //判断是否所有试题都已复制到试题包
 
                 string[] question_id_arr = question_ids.Split(',');
 
@@ -607,13 +610,14 @@ namespace JsIn
                             CopyDirectory(pathST + @"\" + question_id_arr[i], pathJS + @"\" + quiz_id);
                         }
                         catch (Exception e)
-                        { }     
+                        { IsComplete = false; }     
 
                         IsSuccess = true;
                     }
                     else
                     {
                         IsSuccess = false;
+                        IsComplete = false;
                     }
                 }
 
@@ -627,7 +631,7 @@ namespace JsIn
                     stST = new StreamWriter(fsST);
                     stST.Write(quiz_string);
                     stST.Flush();
-                    IsSuccess = true;
+                    IsSuccess = IsComplete;
                 }
                 catch (Exception ex)
                 {

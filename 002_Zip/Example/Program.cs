@@ -16,7 +16,7 @@ namespace Zip.Example
             Directory.CreateDirectory(args[2]);
             Console.WriteLine("ZipClass.UnZip -> " + args[2] + ", first entry: " + ZipClass.UnZip(args[1], args[2]));
 
-            UnZipClass.UnZip(args[1], args[2] + "2");
+            UnZipClass.UnZip(args[1], Path.GetFullPath(args[2] + "2"));
             Console.WriteLine("UnZipClass.UnZip -> " + args[2] + "2");
         }
     }

@@ -37,10 +37,12 @@ namespace Zip
             if (File.Exists(strSoures) && Directory.Exists(strTarget))
             {
                 FastZip z = new FastZip();
-                ZipInputStream s = new ZipInputStream(File.OpenRead(strSoures));
-                theEntry = s.GetNextEntry();
-                s.CloseEntry();
-                s.Close();
+                using (ZipInputStream s = new ZipInputStream(File.OpenRead(strSoures)))
+                {
+                    theEntry = s.GetNextEntry();
+                    s.CloseEntry();
+                    s.Close();
+                }
                 z.CreateEmptyDirectories = true;
                 z.ExtractZip(strSoures, strTarget, "");
             }
