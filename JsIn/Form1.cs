@@ -85,9 +85,8 @@ namespace JsIn
 
                 if (Directory.Exists(pathJS))  //先判断本地cache是否存在，不存在的话要创建,以及solution的结构
                 {
-                    string MyPath = pathJS;
                     //创建空的试卷文件夹
-                    Directory.CreateDirectory(MyPath + @"\" + quiz_id);
+                    Directory.CreateDirectory(pathJS + @"\" + quiz_id);
 
                     FileStream fsST = null;
                     StreamWriter stST = null;
@@ -95,7 +94,7 @@ namespace JsIn
                     try
                     {
                         //data.json
-                        fsST = new FileStream(MyPath + @"\" + @quiz_id + @"\data.json", FileMode.CreateNew);
+                        fsST = new FileStream(pathJS + @"\" + quiz_id + @"\data.json", FileMode.CreateNew);
                         stST = new StreamWriter(fsST);
                         stST.Write(quiz_string);
                         stST.Flush();
@@ -146,12 +145,11 @@ namespace JsIn
 
                 if (Directory.Exists(pathJS))  //先判断本地cache是否存在，不存在的话要创建,以及solution的结构
                 {
-                    string MyPath = pathJS;
 
-                    if (!Directory.Exists(MyPath + @"\" + quiz_id))
+                    if (!Directory.Exists(pathJS + @"\" + quiz_id))
                     {
                         //创建空的试卷文件夹
-                        Directory.CreateDirectory(MyPath + @"\" + quiz_id);
+                        Directory.CreateDirectory(pathJS + @"\" + quiz_id);
                     }
 
                     FileStream fsST = null;
@@ -160,7 +158,7 @@ namespace JsIn
                     try
                     {
                         //data.json
-                        fsST = new FileStream(MyPath + @"\" + @quiz_id + @"\data.json", FileMode.Create);
+                        fsST = new FileStream(pathJS + @"\" + quiz_id + @"\data.json", FileMode.Create);
                         stST = new StreamWriter(fsST);
                         stST.Write(quiz_string);
                         stST.Flush();
@@ -200,7 +198,7 @@ namespace JsIn
             public void init_question_bank(string nextUrl)
             {
                 webBrowser1.Document.InvokeScript("initQuestionList", new object[] { "" });
-                webBrowser1.Url = new Uri(path + @"\" + @nextUrl);
+                webBrowser1.Url = new Uri(path + @"\" + nextUrl);
             }
 
             //新增或者修改时候的添加本地媒体文件的按钮
@@ -761,11 +759,7 @@ namespace JsIn
 
                     try
                     {
-                        string[] arr = new string[2];
-                        arr[0] = pathJS + @"\" + quiz_id + @"\";
-                        arr[1] = path;
-
-                        if (IsChildOf(pathJS, quiz_id) && Directory.Exists(arr[0]))
+                        if (IsChildOf(pathJS, quiz_id) && Directory.Exists(pathJS + @"\" + quiz_id + @"\"))
                         {
                             Zip.ZipClass.Zip(pathJS, path, quiz_id);
                             MessageBox.Show("导出成功");
@@ -829,9 +823,8 @@ namespace JsIn
             //删除试卷
             public void delete_quiz(string quiz_id)
             {
-                string MyPath = pathJS;
 
-                if (!IsChildOf(MyPath, quiz_id))
+                if (!IsChildOf(pathJS, quiz_id))
                 {
                     webBrowser1.Document.InvokeScript("SyncQuizData", new object[] { "delete_quiz", quiz_id, 0 });
                     return;
@@ -839,16 +832,16 @@ namespace JsIn
 
                 bool IsSuccess = false;   //判断试卷是否删除成功
 
-                if (Directory.Exists(MyPath))  //先判断本地cache是否存在，不存在的话要创建,以及solution的结构
+                if (Directory.Exists(pathJS))  //先判断本地cache是否存在，不存在的话要创建,以及solution的结构
                 {
 
                     //创建空的试卷文件夹，如果不创建的话，删除之后，再次新增json会报错
-                    Directory.CreateDirectory(MyPath + @"\" + quiz_id);
+                    Directory.CreateDirectory(pathJS + @"\" + quiz_id);
 
                     //删除试卷文件夹
-                    if (Directory.Exists(MyPath + @"\" + quiz_id))
+                    if (Directory.Exists(pathJS + @"\" + quiz_id))
                     {
-                        Directory.Delete(MyPath + @"\" + quiz_id, true);
+                        Directory.Delete(pathJS + @"\" + quiz_id, true);
 
                         IsSuccess = true;
                     }
@@ -857,7 +850,7 @@ namespace JsIn
                     StreamWriter stWriter = null;
                     try
                     {
-                        fsWriter = new FileStream(MyPath + @"\" + @quiz_id + @"\" + "data.json", FileMode.CreateNew);
+                        fsWriter = new FileStream(pathJS + @"\" + quiz_id + @"\" + "data.json", FileMode.CreateNew);
                         stWriter = new StreamWriter(fsWriter);
                         stWriter.Flush();
 

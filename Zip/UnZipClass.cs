@@ -43,7 +43,6 @@ namespace Zip
                     {
                         if (entry.Name != String.Empty)
                         {
-                            String s = outPath;
                             String[] vs = (outPath + entry.Name.Replace('/', '\\')).Split(new string[] { "\\" }, StringSplitOptions.RemoveEmptyEntries);
                             if (vs.Length > 2)
                             {
