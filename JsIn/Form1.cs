@@ -106,11 +106,11 @@ namespace JsIn
                     }
                     finally
                     {
-                        if (fsST != null)
+                        if (stST != null)
                         {
                             stST.Close();
                         }
-                        if (stST != null)
+                        if (fsST != null)
                         {
                             fsST.Close();
                         }
@@ -170,11 +170,11 @@ namespace JsIn
                     }
                     finally
                     {
-                        if (fsST != null)
+                        if (stST != null)
                         {
                             stST.Close();
                         }
-                        if (stST != null)
+                        if (fsST != null)
                         {
                             fsST.Close();
                         }
@@ -378,11 +378,11 @@ namespace JsIn
                     }
                     finally
                     {
-                        if (fsST != null)
+                        if (stST != null)
                         {
                             stST.Close();
                         }
-                        if (stST != null)
+                        if (fsST != null)
                         {
                             fsST.Close();
                         }
@@ -535,11 +535,11 @@ namespace JsIn
                     }
                     finally
                     {
-                        if (fsST != null)
+                        if (stST != null)
                         {
                             stST.Close();
                         }
-                        if (stST != null)
+                        if (fsST != null)
                         {
                             fsST.Close();
                         }
@@ -637,11 +637,11 @@ namespace JsIn
                 }
                 finally
                 {
-                    if (fsST != null)
+                    if (stST != null)
                     {
                         stST.Close();
                     }
-                    if (stST != null)
+                    if (fsST != null)
                     {
                         fsST.Close();
                     }
