@@ -3,7 +3,7 @@ using Xunit;
 
 namespace JsIn.Tests
 {
-    // Job 15: the Zip library packs a folder and unpacks it again, subfolders included.
+    // The Zip library packs a folder and unpacks it again, subfolders included.
     public class ZipTests
     {
         readonly string folder = Path.Combine(Path.GetTempPath(), "jsin-zip");
