@@ -145,7 +145,6 @@ namespace JsIn
 
                 if (Directory.Exists(pathJS))  //先判断本地cache是否存在，不存在的话要创建,以及solution的结构
                 {
-
                     if (!Directory.Exists(pathJS + @"\" + quiz_id))
                     {
                         //创建空的试卷文件夹
@@ -823,7 +822,6 @@ namespace JsIn
             //删除试卷
             public void delete_quiz(string quiz_id)
             {
-
                 if (!IsChildOf(pathJS, quiz_id))
                 {
                     webBrowser1.Document.InvokeScript("SyncQuizData", new object[] { "delete_quiz", quiz_id, 0 });
